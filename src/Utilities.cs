@@ -14,6 +14,7 @@ public enum MonsterType
 
 public enum Playability
 {
+	None,
 	Attack,
 	Buff,
 	Utility
