@@ -151,6 +151,7 @@ public static class Play {
 		game.gameObject.SetActive(false);
 		var utilities = Add<Utilities>(Box("Utilities", game, 0, 0, 0, 0));
 		var initializer = Add<GameInitializer>(Box("GameInitializer", game, 0, 0, 0, 0));
+		var cards = Add<CardInitializer>(Box("CardInitializer", game, 0, 0, 0, 0));
 		var manager = Add<GameManager>(Box("GameManager", game, 0, 0, 0, 0));
 		Transform prefabs = Box("Prefabs", null, 0, 0, 0, 0);
 		prefabs.gameObject.SetActive(false);
@@ -286,6 +287,7 @@ public static class Play {
 		utilities.colorWound = new Color(0.8f, 0, 0);
 		initializer.travelCardPrefab = travelCard.gameObject;
 		initializer.monsterCardPrefab = monster.gameObject;
+		cards.cardPrefab = card.gameObject;
 		manager.monsterContainer = monsters.gameObject;
 		manager.travelModePanel = travelPanel.gameObject;
 		manager.gameOverScreen = gameOver;

@@ -509,6 +509,7 @@ public class GameManager : MonoBehaviour {
 		// range.
 		var idx = UnityEngine.Random.Range(0, cardsByRarity[Rarity.Wound].Count);
 		instance.AddCardToHand(cardsByRarity[Rarity.Wound][idx]);
+		CheckLoseCondition();
 	}
 
 	public void AddCardToDiscard (string title) {
