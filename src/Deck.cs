@@ -3,8 +3,11 @@ using UnityEngine;
 public class Deck : MonoBehaviour {
 
 	public void AddCard(Card c) {
-		// The card joins the pile at once but stays shown until it has flown there.
+		// The card joins the pile at once; a shown card stays shown until it has flown there.
 		c.transform.SetParent(transform);
+		if (!c.gameObject.activeSelf) {
+			return;
+		}
 		c.StartMoveAnimation(transform.position, (card) => {
 			card.gameObject.SetActive(false);
 		});
