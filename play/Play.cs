@@ -125,7 +125,7 @@ public static class Play {
 
 	static GameObject Panel(string name, Transform parent, float x, float y, float w, float h, string text) {
 		RectTransform panel = Box(name, parent, x, y, w, h, true);
-		Label("Text", panel, 0, 0, text, w - 20);
+		if (text != "") Label("Text", panel, 0, 0, text, w - 20);
 		panel.gameObject.SetActive(false);
 		return panel.gameObject;
 	}

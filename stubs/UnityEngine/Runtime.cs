@@ -31,20 +31,20 @@ namespace UnityEngine {
 
 		public static bool Busy => coroutines.Count > 0 || sceneToLoad >= 0;
 
-		// Active objects in hierarchy order, with their depth.
-		public static IEnumerable<(GameObject, int)> Walk() {
+		// Active objects in hierarchy order (of the scene, or below root), with their depth.
+		public static IEnumerable<(GameObject, int)> Walk(Transform root = null) {
 			var list = new List<(GameObject, int)>();
 			void Visit(Transform t, int depth) {
 				if (!t.go.active) return;
 				list.Add((t.go, depth));
 				foreach (Transform c in t.children) Visit(c, depth + 1);
 			}
-			foreach (Transform r in roots.ToArray()) Visit(r, 0);
+			foreach (Transform r in root is null ? roots.ToArray() : new[] { root }) Visit(r, 0);
 			return list;
 		}
 
-		static List<MonoBehaviour> Behaviours() {
-			return Walk().SelectMany(w => w.Item1.components.OfType<MonoBehaviour>()).ToList();
+		static List<MonoBehaviour> Behaviours(Transform root = null) {
+			return Walk(root).SelectMany(w => w.Item1.components.OfType<MonoBehaviour>()).ToList();
 		}
 
 		internal static object Call(object target, string method) {
@@ -69,14 +69,7 @@ namespace UnityEngine {
 		// OnEnable for the whole subtree once all of it is active.
 		internal static void Enabled(GameObject g, bool wasActive) {
 			if (wasActive || !g.activeInHierarchy) return;
-			var list = new List<MonoBehaviour>();
-			void Visit(Transform t) {
-				if (!t.go.active) return;
-				list.AddRange(t.go.components.OfType<MonoBehaviour>());
-				foreach (Transform c in t.children) Visit(c);
-			}
-			Visit(g.transform);
-			foreach (var b in list) Call(b, "OnEnable");
+			foreach (var b in Behaviours(g.transform)) Call(b, "OnEnable");
 		}
 
 		internal static void StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
