@@ -76,9 +76,9 @@ public class Card : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
 
 		transform.Find("Card Glow").GetComponent<Image>().color = type.color;
 
-		// Buff cards keep the buff icon, cards with Playability.None keep the attack icon, and any
+		// Buff cards keep the buff icon, attack cards keep the attack icon, and any
 		// other value hides all stat displays.
-		if (playability == Playability.None) {
+		if (playability == Playability.Attack) {
 			transform.Find("Stat-Buff").gameObject.SetActive(false);
 		} else if (playability == Playability.Buff) {
 			transform.Find("Stat-Attack").gameObject.SetActive(false);

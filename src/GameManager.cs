@@ -278,6 +278,14 @@ public class GameManager : MonoBehaviour {
 		        while (isAnimating) {
 		            yield return null;
 		        }
+
+		        // A monster that died on its turn leaves the container, and the next one takes its index.
+		        if (mon.hitPoints <= 0) {
+		            while (mon != null) {
+		                yield return null;
+		            }
+		            i--;
+		        }
 		    }
 		}
 
@@ -876,7 +884,7 @@ public class Monster : MonoBehaviour {
 		newText.transform.position = transform.position;
 		newText.GetComponent<Text>().text = amt.ToString();
 
-		if (hitPoints <= 0) {
+		if (hitPoints <= 0 && amt > 0) {
 			Die();
 		}
 		return amt;

@@ -36,8 +36,11 @@ public class TravelDeck : MonoBehaviour
 		List<TravelCard> encounterSet = new List<TravelCard>();
 		foreach(string tc_name in tc_names)
 		{
-			// An unknown name adds null to the set, and DrawTravelCard then fails on that entry.
-			encounterSet.Add(AddEncounterToDeck(tc_name));
+			// An unknown name is logged and left out of the set.
+			TravelCard tc = AddEncounterToDeck(tc_name);
+			if (tc != null) {
+				encounterSet.Add(tc);
+			}
 		}
 		encounterSets.Enqueue(encounterSet);
 	}

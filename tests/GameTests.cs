@@ -108,6 +108,13 @@ public class GameTests {
 		// Stunned, then stoned: no attacks, and stone takes no poison or card damage.
 		Assert.Equal(new[] { 7, 4, 2 }, PlayEach("Leg", "Stone Gaze", "Hand"));
 		Assert.Equal(2, Monster(0).hitPoints);
+
+		// A monster that dies of poison on its turn doesn't cost the next monster its turn.
+		Fight(1, new[] { "Orc", "Orc Commander" }, "Poison Needle", "Hand");
+		Assert.Equal(new[] { 8 }, PlayEach("Poison Needle"));
+		Do("drag Hand > Orc Commander");
+		Assert.Equal(8 - 2 - 4, Game.endurance);
+		Assert.Equal(new[] { "Orc Commander" }, Game.AllMonsters().Select(m => m.title));
 	}
 
 	[Fact]
