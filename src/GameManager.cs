@@ -581,9 +581,9 @@ public class GameManager : MonoBehaviour {
 			chosenCard = cardsByRarity[Rarity.Legendary][Random.Range(0, cardsByRarity[Rarity.Legendary].Count)];
 		}
 
-		Card wind = GameObject.Instantiate(chosenCard.gameObject).GetComponent<Card>();
-		wind.CopyActionsFrom(chosenCard);
-		ShowLootWindow(wind);
+		Card lootCard = GameObject.Instantiate(chosenCard.gameObject).GetComponent<Card>();
+		lootCard.CopyActionsFrom(chosenCard);
+		ShowLootWindow(lootCard);
 	}
 
 	public void ShowLootWindow(Card c) {
