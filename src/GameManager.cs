@@ -639,10 +639,10 @@ public class GameManager : MonoBehaviour {
 		}
 	}
 
-	public void DamageRandomMonster(int amt, bool melee = true, Monster exluding = null) {
+	public void DamageRandomMonster(int amt, bool melee = true, Monster excluding = null) {
 		var monsters = instance.AllMonsters();
-		if (exluding != null) {
-			monsters.Remove(exluding);
+		if (excluding != null) {
+			monsters.Remove(excluding);
 		}
 		if (monsters.Count > 0) {
 			var index = Random.Range(0, monsters.Count);
@@ -992,7 +992,7 @@ public class ResizeGrid : MonoBehaviour {
 		GetComponent<RectTransform>().sizeDelta = new Vector2(
 			totalRows * (150 + hzlGrp.spacing) + hzlGrp.padding.left + hzlGrp.padding.right, 
 			GetComponent<RectTransform>().sizeDelta.y);
-		var scrol = transform.parent.GetComponent<ScrollRect>();
-		scrol.Rebuild(CanvasUpdate.Prelayout);
+		var scrollRect = transform.parent.GetComponent<ScrollRect>();
+		scrollRect.Rebuild(CanvasUpdate.Prelayout);
 	}
 }
